@@ -21,6 +21,7 @@ public class AppStore: MonoBehaviour {
 		if (instance == null) {
 			GameObject appStoreObj = new GameObject("AppStore");
 			instance = (AppStore)appStoreObj.AddComponent(typeof(AppStore));
+			DontDestroyOnLoad(appStoreObj);
 		}
 		return instance;
 	}
@@ -68,6 +69,7 @@ public class AppStore: MonoBehaviour {
 	void registerEvents() {
 		GameObject appStoreEventMgrObj = new GameObject("AppStoreEventManger");
   		appStoreEventMgrObj.AddComponent(typeof(OpenIABEventManager));
+		DontDestroyOnLoad(appStoreEventMgrObj);
 		OpenIABEventManager.billingSupportedEvent += OnBillingSupported;
 		OpenIABEventManager.billingNotSupportedEvent += OnBillingNotSupported;
 		OpenIABEventManager.queryInventorySucceededEvent += OnQueryInventorySucceeded;

@@ -9,8 +9,8 @@ public class Arrow : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		startTime = Time.time;
-		startPos = transform.position;
-		endPos   = transform.position + new Vector3(0, bounceDistance, 0);
+		startPos = transform.localPosition;
+		endPos   = transform.localPosition + new Vector3(0, bounceDistance, 0);
 	}
 	
 	// Update is called once per frame

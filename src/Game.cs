@@ -44,6 +44,7 @@ public class Game : MonoBehaviour {
 		if (Application.isEditor) {
 			PlayerPrefs.DeleteAll();
 		}
+		loadLanguage();
 
 		EventManager.getInstance().addEventListener(AppStore.AppStoreEvent.EVENT_ITEM_PURCHASED, gameObject, "OnStoreItemPurchased");
 		AppStore appstore = AppStore.getInstance();

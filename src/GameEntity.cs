@@ -29,7 +29,7 @@ public class GameEntity : MonoBehaviour {
 	{
 		// The arrow sits above the entity by its renderer height plus indicatorOffsetY; the
 		// position is given before parenting, so it is in world space.
-		Vector3 indicatorPos = new Vector3(0, renderer.bounds.size.y + indicatorOffsetY, 0);
+		Vector3 indicatorPos = transform.position + new Vector3(0, renderer.bounds.size.y + indicatorOffsetY, 0);
 		GameObject indicator = Instantiate(Resources.Load("Arrow"), indicatorPos, Quaternion.identity) as GameObject;
 		indicator.transform.SetParent(transform);	
 		// One sorting step above the entity so the arrow draws on top of it.
@@ -69,9 +69,9 @@ public class GameEntity : MonoBehaviour {
 			{
 				_showWarning = true;
 			}
-			// The margin is added to the squared distance, so with a warning distance of 50 the
-			// tutorial zone is sqrt(2650), about 51.5 units, not 200.
-			if(sqrDist < (_sqrWarningDistance + _showTutorialBeforeWarning))
+			// The tutorial zone reaches _showTutorialBeforeWarning beyond the warning distance: 200
+			// units with a warning distance of 50.
+			if(Mathf.Sqrt(sqrDist) < (warningDistance + _showTutorialBeforeWarning))
 			{
 				_showTutorial = true;
 			}

@@ -59,6 +59,7 @@ public class Player : MonoBehaviour {
 			pickedUpObjects.Add(go.getDescription());
 		}
 		
+		PlayerPrefs.SetInt(Game.PREFS_TOTAL_PASSENGERS, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS, 0) + 1);
 		updatePassengerCount();
 	}
 	
@@ -68,9 +69,6 @@ public class Player : MonoBehaviour {
 			// The shown count is the number of picked-up descriptions.
 			pointsHUD.text = "" + pickedUpObjects.Count + "x";
 		}
-		// Runs on every call including the one from Start, so the stored total grows by one per
-		// level start as well as per pickup.
-		PlayerPrefs.SetInt(Game.PREFS_TOTAL_PASSENGERS, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS, 0) + 1);
 	}
 
 	public void changeView(float zoom, float lookAhead = 0)
