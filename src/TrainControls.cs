@@ -4,7 +4,7 @@ using UnityEngine;
 public class TrainControls : MonoBehaviour {
 
 	public AudioSource musicAudio;
-	public GameObject chimney;
+	public GameObject chimneySmoke;
 
 	public bool blockThrottle = false;
 	public bool turbo = false;
@@ -37,6 +37,6 @@ public class TrainControls : MonoBehaviour {
 	public void initFromDescription(Dictionary<string, object> desc) {
 		Sprite[] sprites = (Sprite[])desc["Sprites"];
 		GetComponent<SpriteRenderer>().sprite = sprites[(int)desc["SpriteId"]];
-		chimney.transform.localPosition = (Vector2)desc["ChimneyPos"];
+		chimneySmoke.transform.localPosition = (Vector2)desc["ChimneyPos"];
 	}
 }

@@ -28,7 +28,7 @@ public class LevelTests : PlayTest {
 		Assert.Equal(music, musicAudio.clip.name);
 		Assert.Equal(levelIdx == 2, Train.GetComponent<TrainControls>().turbo);
 		Assert.Same(level.playerSprites[train], Train.GetComponent<SpriteRenderer>().sprite);
-		Assert.Equal(chimneyX, Find("Chimney").transform.localPosition.x);
+		Assert.Equal(chimneyX, Find("ChimneySmoke").transform.localPosition.x);
 
 		Mesh[] pieces = Engine.Live().Where(o => o.name == "Ground").Select(o => o.GetComponent<MeshFilter>().mesh).ToArray();
 		Assert.NotEmpty(pieces);
@@ -150,11 +150,14 @@ public class LevelTests : PlayTest {
 		Assert.Equal(0, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS));
 		GameObject passenger = Find("Passenger");
 		GameObject arrow = passenger.transform.GetChild(0).gameObject;
+		HashSet<float> heights = new HashSet<float>();
 		for(int i = 0; i < 3; i++) {
 			Do("frames 13");
 			Assert.Equal(passenger.transform.position.x, arrow.transform.position.x);
 			Assert.InRange(arrow.transform.position.y - passenger.transform.position.y, 2f, 3f);
+			heights.Add(arrow.transform.position.y);
 		}
+		Assert.Equal(3, heights.Count);
 		Do("tap Passenger");
 		Assert.Equal("1x", Get<Text>("Passengers").text);
 		Assert.Equal(1, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS));

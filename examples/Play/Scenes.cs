@@ -84,7 +84,7 @@ public static class Scenes {
 		train.AddComponent<AudioSource>();
 		train.AddComponent<Collider2D>();
 		controls.musicAudio = Make("Music", train.transform).AddComponent<AudioSource>();
-		controls.chimney = Make("Chimney", train.transform);
+		controls.chimneySmoke = Make("ChimneySmoke", train.transform);
 		GameObject sensor = Make("TumbleSensor", train.transform);
 		sensor.AddComponent<TumbleSensor>().owner = train;
 		sensor.AddComponent<Collider2D>();
