@@ -14,7 +14,7 @@ public static class Host {
 			try {
 				Do(line);
 			} catch(Exception e) {
-				Console.WriteLine("error: " + e);
+				Console.WriteLine("error: " + e.Message);
 			}
 		}
 	}
