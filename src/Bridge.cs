@@ -117,7 +117,7 @@ public class Bridge : MonoBehaviour
 			control.transform.Rotate (new Vector3(0, 0, angleDelta));
 
 			//If user makes a turn larger than 45 degrees - touchstart does not count
-			if (isTouchStart || angleDelta > 45)
+			if (isTouchStart || Mathf.Abs(angleDelta) > 45)
 			{
 				audio.Stop();
 				_playWheelAudio = false;
@@ -205,6 +205,6 @@ public class Bridge : MonoBehaviour
 	}
 
 	public bool isClosed() {
-		return !control.enabled;
+		return _done;
 	}
 }

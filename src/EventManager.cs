@@ -139,7 +139,7 @@ public class EventManager : MonoBehaviour {
 				l.listener.SendMessage(l.function, evt, SendMessageOptions.DontRequireReceiver);
 			}
 		}
-		return false;
+		return true;
 	}
 
 	/// <summary>

@@ -27,6 +27,7 @@ public class Game : MonoBehaviour {
 	}
 
 	bool _checkedStore = false;
+	bool _started = false;
 
 	public static Dictionary<string, string> langCodeMapping = new Dictionary<string, string> () {
 			{"English", "en"},
@@ -36,6 +37,11 @@ public class Game : MonoBehaviour {
 	};
 
 	void Start () {
+		// getInstance runs Start by hand; the engine's own call afterwards does nothing.
+		if (_started) {
+			return;
+		}
+		_started = true;
 		if (!instance) {
 			instance = this;
 		}
@@ -118,7 +124,7 @@ public class Game : MonoBehaviour {
 	}
 
 	public void loadLevel(int idx) {
-		if (levelIndex < getInstance().numberOfLevels) {
+		if (idx < getInstance().numberOfLevels) {
 			getInstance().checkDLCPermission(idx, delegate(bool success) {
 				if (success) {
 					_loadLevelUnchecked(idx);

@@ -44,7 +44,7 @@ public class Triangulator
 	static bool TriangulatePolygonSubFunc_InCircle (Vector2 p, Vector2 p1, Vector2 p2, Vector2 p3)
 	{
 		//if all 3 points are colinear, then define isCircumscribed as false
-		if(Mathf.Abs(p1.y - p2.y) < float.Epsilon && Mathf.Abs(p2.y - p3.y) < float.Epsilon)
+		if(Mathf.Abs((p2.x - p1.x) * (p3.y - p1.y) - (p3.x - p1.x) * (p2.y - p1.y)) < float.Epsilon)
 		{
 			return false;
 		}

@@ -145,6 +145,17 @@ public class LevelTests : PlayTest {
 	}
 
 	[Fact]
+	public void NextLevelOnTheLastLevelLoadsNothing() {
+		RelaunchPaid();
+		Play(3, 0);
+		MoveTrain(401f);
+		Level last = Get<Level>("Level");
+		Do("tap LevelEnd(Clone)", "click NextLevel", "frames 1");
+		Assert.Equal(3, Game.getInstance().levelIndex);
+		Assert.True(last);
+	}
+
+	[Fact]
 	public void TappedPassengerIsPickedUpUnderItsArrow() {
 		Play(0, 0);
 		Assert.Equal(0, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS));
