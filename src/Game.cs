@@ -27,7 +27,6 @@ public class Game : MonoBehaviour {
 	}
 
 	bool _checkedStore = false;
-	bool _started = false;
 
 	public static Dictionary<string, string> langCodeMapping = new Dictionary<string, string> () {
 			{"English", "en"},
@@ -37,11 +36,6 @@ public class Game : MonoBehaviour {
 	};
 
 	void Start () {
-		// getInstance runs Start by hand; the engine's own call afterwards does nothing.
-		if (_started) {
-			return;
-		}
-		_started = true;
 		if (!instance) {
 			instance = this;
 		}
