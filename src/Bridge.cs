@@ -74,7 +74,7 @@ public class Bridge : MonoBehaviour
 		if(Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor) {
 			hasTouch = Input.GetMouseButton(0);
 			if(hasTouch) {
-				pos = (Vector2)Input.mousePosition;
+				pos = Input.mousePosition;
 
 				if(lastTouchPos != Vector2.zero) {
 					if(Mathf.Abs((pos - lastTouchPos).magnitude) > 0)

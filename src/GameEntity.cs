@@ -85,12 +85,11 @@ public class GameEntity : MonoBehaviour {
 		if(_didShowTutorial && showWarning && _showWarning && warningSignImage)
 		{
 			float normalSpriteSize = 0.2f * Screen.height;
-			float s = normalSpriteSize;
 			
-			float posX = (Screen.width / 2) - (s / 2);
+			float posX = (Screen.width / 2) - (normalSpriteSize / 2);
 			float posY = (Screen.height / 4) - (normalSpriteSize / 2);
 			
-			GUI.DrawTexture(new Rect(posX, posY, s, s), warningSignImage, ScaleMode.ScaleToFit);
+			GUI.DrawTexture(new Rect(posX, posY, normalSpriteSize, normalSpriteSize), warningSignImage, ScaleMode.ScaleToFit);
 		} else if(_showTutorial && !_didShowTutorial) {
 			showTutorial();
 		}

@@ -242,7 +242,7 @@ public class Level : MonoBehaviour {
 		
 		GameObject screenObject = Instantiate(Resources.Load(screenPrefab), new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
 		
-		Tutorial tutorial = screenObject.GetComponent<Tutorial>() as Tutorial;
+		Tutorial tutorial = screenObject.GetComponent<Tutorial>();
 		tutorial.tutorialId = id;
 		tutorial.listener = listener;
 		tutorial.setTutorialText(text);
