@@ -51,12 +51,12 @@ public class Player : MonoBehaviour {
 	}
 	
 	public void onPickedUp(GameObject obj) {
-		GameEntity go = obj.GetComponent<GameEntity>();
+		GameEntity entity = obj.GetComponent<GameEntity>();
 		
-		if(go != null)
+		if(entity != null)
 		{
 			Debug.Log("Add entity");
-			pickedUpObjects.Add(go.getDescription());
+			pickedUpObjects.Add(entity.getDescription());
 		}
 		
 		PlayerPrefs.SetInt(Game.PREFS_TOTAL_PASSENGERS, PlayerPrefs.GetInt(Game.PREFS_TOTAL_PASSENGERS, 0) + 1);

@@ -97,31 +97,31 @@ public class Triangulator
 	/// Incremental Bowyer-Watson Delaunay triangulation of the points' x and y. It needs at least
 	/// one vertex, since index 0 is read unguarded, and returns index triples into the input array.
 	/// </summary>
-	public static int[] TriangulatePolygon (Vector3[] XZofVertices)
+	public static int[] TriangulatePolygon (Vector3[] XYofVertices)
 	{
-		int VerticesCount = XZofVertices.Length;
+		int VerticesCount = XYofVertices.Length;
 		//find the most extreme points in the co-ordinates to define a containing triangle.
 		float left, right, top, bottom;
-		left = right = XZofVertices [0].x;
-		top = bottom = XZofVertices [0].y;
+		left = right = XYofVertices [0].x;
+		top = bottom = XYofVertices [0].y;
 		for (int i = 1; i < VerticesCount; i++) 
 		{
-			if (XZofVertices [i].x < left) 
+			if (XYofVertices [i].x < left) 
 			{
-				left = XZofVertices [i].x;
+				left = XYofVertices [i].x;
 			} 
-			else if (XZofVertices [i].x > right) 
+			else if (XYofVertices [i].x > right) 
 			{
-				right = XZofVertices [i].x;
+				right = XYofVertices [i].x;
 			}
 			// In this routine "top" is the smallest y and "bottom" the largest.
-			if (XZofVertices [i].y < top) 
+			if (XYofVertices [i].y < top) 
 			{
-				top = XZofVertices [i].y;
+				top = XYofVertices [i].y;
 			} 
-			else if (XZofVertices [i].y > bottom) 
+			else if (XYofVertices [i].y > bottom) 
 			{
-				bottom = XZofVertices [i].y;
+				bottom = XYofVertices [i].y;
 			}
 		}
 
@@ -136,7 +136,7 @@ public class Triangulator
 		//Copy the original contents into that array
 		for (int i = 0; i < VerticesCount; i++) 
 		{
-			vertices[i] = XZofVertices[i];
+			vertices[i] = XYofVertices[i];
 		}
 		
 		//contain all the points in a triangle - or the circumcircle algorithm breaks.
