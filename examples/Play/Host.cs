@@ -28,47 +28,47 @@ public static class Host {
 
 	// Each line is one host event, delivered in a frame of its own; "frames" and "show" are not.
 	public static void Do(string line) {
-		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		if(w.Length == 0 || w[0].StartsWith("#")) {
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if(words.Length == 0 || words[0].StartsWith("#")) {
 			return;
 		}
-		if(w[0] == "frames") {
-			for(int i = 0; i < int.Parse(w[1]); i++) {
+		if(words[0] == "frames") {
+			for(int i = 0; i < int.Parse(words[1]); i++) {
 				Engine.Frame();
 			}
-		} else if(w[0] == "show") {
+		} else if(words[0] == "show") {
 			Console.Write(Show());
 		} else {
-			Engine.Frame(() => Deliver(w));
+			Engine.Frame(() => Deliver(words));
 		}
 	}
 
-	static void Deliver(string[] w) {
-		switch(w[0]) {
+	static void Deliver(string[] words) {
+		switch(words[0]) {
 		case "click":
-			Need(w[1]).GetComponent<Button>().onClick.Invoke();
+			Need(words[1]).GetComponent<Button>().onClick.Invoke();
 			break;
 		case "tap":
-			Need(w[1]).SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			Need(words[1]).SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
 			break;
 		case "press":
 		case "move":
-			Engine.Pointer(w[0] == "press" ? TouchPhase.Began : TouchPhase.Moved, new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+			Engine.Pointer(words[0] == "press" ? TouchPhase.Began : TouchPhase.Moved, new Vector2(float.Parse(words[1]), float.Parse(words[2])));
 			break;
 		case "release":
 			Engine.Pointer(TouchPhase.Ended, Input.mousePosition);
 			break;
 		case "contact":
-			GameObject a = Need(w[1]), b = Need(w[2]);
+			GameObject a = Need(words[1]), b = Need(words[2]);
 			a.SendMessage("OnTriggerEnter2D", b.GetComponent<Collider2D>(), SendMessageOptions.DontRequireReceiver);
 			b.SendMessage("OnTriggerEnter2D", a.GetComponent<Collider2D>(), SendMessageOptions.DontRequireReceiver);
 			break;
 		case "visible":
 		case "hidden":
-			Need(w[1]).SendMessage(w[0] == "visible" ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+			Need(words[1]).SendMessage(words[0] == "visible" ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
 			break;
 		default:
-			throw new ArgumentException("unknown line: " + string.Join(" ", w));
+			throw new ArgumentException("unknown line: " + string.Join(" ", words));
 		}
 	}
 

@@ -42,7 +42,7 @@ public static class Scenes {
 		// The screens come first, so that their previews start before MainMenu hides them.
 		Canvas[] screens = new Canvas[4];
 		string[] names = { "TitleScreen", "LevelScreen", "TrainScreen", "LoadingScreen" };
-		for(int i = 0; i < 4; i++) {
+		for(int i = 0; i < screens.Length; i++) {
 			screens[i] = Make(names[i]).AddComponent<Canvas>();
 		}
 		MainMenu menu = Make("MainMenu").AddComponent<MainMenu>();
